@@ -1,0 +1,60 @@
+using System;
+
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Plugin.DeviceOrientation;
+using Plugin.DeviceOrientation.Abstractions;
+
+namespace ResearchMobile.GenericWebView
+{
+    public partial class MacroBlogPage : ContentPage
+    {
+        /// <summary>
+        /// Shows webUri in the embedded browser. A string that is not an absolute URI makes the
+        /// Android branch throw when it builds the Uri.
+        /// </summary>
+        public MacroBlogPage(string webUri)
+        {
+            InitializeComponent();
+
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
+
+            // Android gets the URL through the custom Uri property and other platforms through
+            // Source, so each platform's renderer reads only the property set for it.
+            if (Device.RuntimePlatform == "Android")
+            {
+                hybridWebView.Uri = new Uri(webUri);
+            }
+            else
+            {
+                hybridWebView.Source = webUri;
+            }
+
+            hybridWebView.VerticalOptions = LayoutOptions.FillAndExpand;
+            hybridWebView.HorizontalOptions = LayoutOptions.FillAndExpand;
+        }
+
+        void OnDismissButtonClicked(object sender, System.EventArgs e)
+        {
+            // Pops without animation. Nothing awaits the returned task.
+            Navigation.PopModalAsync(false);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Portrait is locked only while the page is visible, and OnDisappearing releases it.
+            CrossDeviceOrientation.Current.LockOrientation(DeviceOrientations.Portrait);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            // Unlocks for every page after this one, whatever lock was in place before.
+            CrossDeviceOrientation.Current.UnlockOrientation();
+        }
+    }
+}

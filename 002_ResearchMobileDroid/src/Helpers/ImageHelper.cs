@@ -1,0 +1,36 @@
+using ResearchMobile.Droid.Renderers;
+using ResearchMobile.Interfaces;
+
+using Xamarin.Forms;
+
+namespace ResearchMobile.Droid.Helpers
+{
+    public class ImageHelper : IImageHelper
+    {
+        void IImageHelper.ConvertToImage(WebView webView, int gridHeight, string filePath)
+        {
+           CaptureAsync(webView, gridHeight, filePath);
+        }
+
+        /// <summary>
+        /// Runs synchronously despite its name. viewFromPCL and gridHeight are ignored. The export
+        /// uses a new renderer instead of the one attached to the view.
+        /// </summary>
+        public void CaptureAsync(WebView viewFromPCL, int gridHeight, string filePath)
+        {
+            CustomWebViewRenderer renderer = new CustomWebViewRenderer();
+            renderer.ExportWebViewAsImage(filePath);
+        }
+
+        public bool WebViewFinishedLoading(WebView webView)
+        {
+            // Bounds width is negative only before layout has given the view a size. Zero still
+            // counts as finished.
+            if (webView.Bounds.Width < 0)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}

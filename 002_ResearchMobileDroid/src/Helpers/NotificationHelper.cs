@@ -1,0 +1,14 @@
+using ResearchMobile.Interfaces;
+
+namespace ResearchMobile.Droid.Helpers
+{
+    public class NotificationHelper : INotificationsHelper
+    {
+        /// <summary>
+        /// Empty, so calling it does nothing on Android.
+        /// </summary>
+        public void InitFireBase()
+        {
+        }
+    }
+}
