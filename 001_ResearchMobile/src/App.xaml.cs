@@ -1,5 +1,4 @@
 using System;
-using static ResearchMobile.ChartViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http;

@@ -9,7 +9,6 @@ using Plugin.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
 using static ResearchMobile.GenericWebView.GenericWebViewPage;
 using Lottie.Forms;
-using ResearchMobile.Resources;
 
 namespace ResearchMobile
 {

@@ -16,7 +16,7 @@ namespace ResearchMobile.ViewModels
     /// </summary>
     public class LandingPageViewModel
     {
-        private const string api_url = "https://research.example/data/research-data";
+        private readonly string api_url = Environment.GetEnvironmentVariable("RESEARCH_DATA_URL") ?? "https://research.example/data/research-data";
 
         ObservableCollection<DataGroup> GroupList;
 

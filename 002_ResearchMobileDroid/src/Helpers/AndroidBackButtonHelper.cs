@@ -3,6 +3,7 @@ using ResearchMobile.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ResearchMobile.Droid.Helpers.AndroidBackButtonHelper))]
 namespace ResearchMobile.Droid.Helpers
 {
     public class AndroidBackButtonHelper : IAndroidBackButtonHandler

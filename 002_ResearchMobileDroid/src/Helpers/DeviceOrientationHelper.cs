@@ -6,6 +6,7 @@ using Plugin.CurrentActivity;
 using ResearchMobile.Interfaces;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ResearchMobile.Droid.Helpers.DeviceOrientationHelper))]
 namespace ResearchMobile.Droid.Helpers
 {
     public class DeviceOrientationHelper : IOrientationHelper

@@ -3,6 +3,7 @@ using ResearchMobile.Interfaces;
 
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ResearchMobile.Droid.Helpers.ImageHelper))]
 namespace ResearchMobile.Droid.Helpers
 {
     public class ImageHelper : IImageHelper

@@ -1,5 +1,6 @@
 using ResearchMobile.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ResearchMobile.Droid.Helpers.NotificationHelper))]
 namespace ResearchMobile.Droid.Helpers
 {
     public class NotificationHelper : INotificationsHelper

@@ -9,6 +9,7 @@ using ResearchMobile.Interfaces;
 using Xamarin.Forms;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ResearchMobile.Droid.Platform.Share))]
 namespace ResearchMobile.Droid.Platform
 {
     /// <summary>
