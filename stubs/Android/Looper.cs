@@ -1,7 +1,8 @@
-// Stand-in of the phone's main thread: one queue of work run on the thread that drives the phone,
-// with the SynchronizationContext that awaits on the main thread return to.
+// Stand-in of the phone's main thread: one thread that runs a queue of work, with the
+// SynchronizationContext that awaits on the main thread return to.
 using System;
 using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace Stubs
@@ -10,41 +11,84 @@ namespace Stubs
     {
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         static readonly LooperContext context = new LooperContext();
+        static readonly object gate = new object();
+        static Thread thread;
         static int operations;
+        static volatile bool busy;
+        static Exception failure;
 
-        public static Thread Thread { get; private set; }
-
-        /// <summary>Runs after the queue empties, before the looper decides it is idle.</summary>
+        /// <summary>Runs on the main thread once its queue is empty, before the phone counts as idle.</summary>
         public static event Action Idle;
 
-        public static bool IsMainThread => Thread.CurrentThread == Thread;
+        public static bool IsMainThread => Thread.CurrentThread == thread;
 
         public static void Post(Action action) => queue.Add(action);
 
-        /// <summary>Runs the action on this thread as the main thread, then everything it leads to until the phone is idle.</summary>
+        /// <summary>
+        /// Hands the action to the main thread and waits until the phone is idle: nothing queued, no
+        /// async void handler still running, and the screen brought up to date. A failure on the main
+        /// thread is thrown here.
+        /// </summary>
         public static void Run(Action action, int timeoutMilliseconds = 20000)
         {
-            var previous = SynchronizationContext.Current;
-            Thread = Thread.CurrentThread;
-            SynchronizationContext.SetSynchronizationContext(context);
-            try
+            lock (gate)
             {
-                Post(action);
-                var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-                while (true)
+                if (thread == null)
                 {
-                    while (queue.TryTake(out var next))
-                        next();
-                    Idle?.Invoke();
-                    int wait = Volatile.Read(ref operations) > 0 ? (int)Math.Max(0, (deadline - DateTime.UtcNow).TotalMilliseconds) : 30;
-                    if (!queue.TryTake(out var more, wait))
-                        break;
-                    more();
+                    thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+                    thread.Start();
                 }
             }
-            finally
+            if (IsMainThread)
             {
-                SynchronizationContext.SetSynchronizationContext(previous);
+                action();
+                return;
+            }
+            Post(action);
+            var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            int quiet = 0;
+            while (DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(5);
+                if (queue.Count > 0 || busy || Volatile.Read(ref operations) > 0)
+                {
+                    quiet = 0;
+                    continue;
+                }
+                if (++quiet < 4)
+                    continue;
+                using (var synced = new ManualResetEventSlim())
+                {
+                    Post(() => { try { Idle?.Invoke(); } finally { synced.Set(); } });
+                    synced.Wait();
+                }
+                if (queue.Count == 0 && Volatile.Read(ref operations) == 0)
+                    break;
+                quiet = 0;
+            }
+            var error = Interlocked.Exchange(ref failure, null);
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(context);
+            foreach (var action in queue.GetConsumingEnumerable())
+            {
+                busy = true;
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Interlocked.CompareExchange(ref failure, e, null);
+                }
+                finally
+                {
+                    busy = false;
+                }
             }
         }
 

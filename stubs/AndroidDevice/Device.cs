@@ -139,16 +139,17 @@ namespace Stubs
                     if (NavigationPage.GetHasNavigationBar(current))
                     {
                         var bar = "navigation bar:";
-                        if (navigation.Parent is MasterDetailPage menuHost && navigation.Navigation.NavigationStack.Count == 1)
+                        if (navigation.Navigation.NavigationStack.Count > 1)
+                        {
+                            bar += " [<]";
+                            targets.Add(("<", () => navigation.PopAsync()));
+                        }
+                        // The side menu of a master-detail page, which a swipe also opens.
+                        if (navigation.Parent is MasterDetailPage menuHost && menuHost.IsGestureEnabled)
                         {
                             var icon = menuHost.Master.IconImageSource.ToString().Replace("File: ", "");
                             bar += " [" + icon + "]";
                             targets.Add((icon, () => menuHost.IsPresented = true));
-                        }
-                        else if (navigation.Navigation.NavigationStack.Count > 1)
-                        {
-                            bar += " [<]";
-                            targets.Add(("<", () => navigation.PopAsync()));
                         }
                         Add(text, indent, (bar + " " + current.Title).TrimEnd());
                         foreach (var item in current.ToolbarItems)

@@ -30,6 +30,22 @@ namespace ResearchMobile.Tests
 
         public void Start() => Device.Start(typeof(ResearchMobile.Droid.MainActivity).Assembly);
 
+        /// <summary>Starts the app and, on its first run, leaves the onboarding for the indicator list.</summary>
+        public void StartAtList()
+        {
+            Start();
+            if (Screen.Contains("[Get Started]"))
+                Device.Tap("Get Started");
+        }
+
+        /// <summary>The app stops as at the end of the device's input, then starts again on the same storage.</summary>
+        public void Restart()
+        {
+            Device.Sleep();
+            MainLooper.Run(AndroidSystem.FinishAll);
+            Start();
+        }
+
         public string Screen => Device.Screen();
 
         public void Dispose()
