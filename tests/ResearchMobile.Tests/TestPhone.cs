@@ -19,16 +19,34 @@ namespace ResearchMobile.Tests
 
         public TestPhone(string platform = "Android")
         {
+            // The app's assembly is loaded before anything registers dependencies, as on the phone.
+            App = typeof(ResearchMobile.Droid.MainActivity).Assembly;
             Phone.Reset();
             Phone.Storage = Path.Combine(Path.GetTempPath(), "research-mobile-tests", Guid.NewGuid().ToString("N"));
             FormsPlatform.RuntimePlatform = platform;
             Build.VERSION.SdkInt = BuildVersionCodes.R;
             Microsoft.AppCenter.AppCenter.StartedServices.Clear();
             System.Environment.SetEnvironmentVariable("RESEARCH_DATA_URL", "http://127.0.0.1:9/data/research-data");
+            var home = Path.Combine(Phone.Storage, "files");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            System.Environment.SetEnvironmentVariable("HOME", home);
             Device = new Stubs.Device(Output);
         }
 
-        public void Start() => Device.Start(typeof(ResearchMobile.Droid.MainActivity).Assembly);
+        /// <summary>The copy of the data that the app saves on the phone.</summary>
+        public static string SavedCopy => Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "data.json");
+
+        /// <summary>A New York wall-clock stamp as the list shows it in this machine's zone.</summary>
+        public static string Local(string newYorkStamp)
+        {
+            var time = DateTime.ParseExact(newYorkStamp, "yyyy-MM-ddTHH:mm:ss", null);
+            var utc = TimeZoneInfo.ConvertTimeToUtc(time, TimeZoneInfo.FindSystemTimeZoneById("America/New_York"));
+            return utc.ToLocalTime().ToString("MM/dd/yyyy hh:mm tt");
+        }
+
+        public readonly System.Reflection.Assembly App;
+
+        public void Start() => Device.Start(App);
 
         /// <summary>Starts the app and, on its first run, leaves the onboarding for the indicator list.</summary>
         public void StartAtList()
