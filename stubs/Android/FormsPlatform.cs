@@ -96,6 +96,9 @@ namespace Stubs
             if (root != null)
             {
                 Enable(root);
+                // The side menu and the detail each take the whole screen, the menu drawn over the detail.
+                foreach (IMasterDetailPageController masterDetail in now.OfType<MasterDetailPage>())
+                    masterDetail.MasterBounds = masterDetail.DetailBounds = new Rectangle(0, 0, size.Width, size.Height);
                 if (resized || come.Count > 0 || root.Bounds.Size != size)
                     root.Layout(new Rectangle(0, 0, size.Width, size.Height));
                 CreateRenderers(root);

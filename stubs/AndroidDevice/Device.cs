@@ -98,7 +98,7 @@ namespace Stubs
 
         /// <summary>The views of the shown pages of a type.</summary>
         public IEnumerable<T> Views<T>() where T : Element =>
-            FormsPlatform.Shown.SelectMany(Tree).OfType<T>();
+            FormsPlatform.Shown.OfType<ContentPage>().SelectMany(Tree).OfType<T>();
 
         static IEnumerable<Element> Tree(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
