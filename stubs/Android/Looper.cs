@@ -24,6 +24,16 @@ namespace Stubs
 
         public static void Post(Action action) => queue.Add(action);
 
+        /// <summary>Runs the function on the main thread and returns its result, so nothing changes while it reads.</summary>
+        public static T Read<T>(Func<T> read)
+        {
+            if (IsMainThread || thread == null)
+                return read();
+            T result = default(T);
+            context.Send(_ => result = read(), null);
+            return result;
+        }
+
         /// <summary>
         /// Hands the action to the main thread and waits until the phone is idle: nothing queued, no
         /// async void handler still running, and the screen brought up to date. A failure on the main

@@ -98,22 +98,30 @@ namespace Stubs
 
         /// <summary>The views of the shown pages of a type.</summary>
         public IEnumerable<T> Views<T>() where T : Element =>
-            FormsPlatform.Shown.OfType<ContentPage>().SelectMany(Tree).OfType<T>();
+            MainLooper.Read(() => FormsPlatform.Shown.OfType<ContentPage>().SelectMany(Tree).OfType<T>().ToList());
 
         static IEnumerable<Element> Tree(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
 
         /// <summary>The screen as text, and what on it can be tapped.</summary>
-        public string Screen()
+        public string Screen() => MainLooper.Read(Draw);
+
+        string Draw()
         {
             targets.Clear();
             var text = new StringBuilder();
+            var root = FormsPlatform.Shown.FirstOrDefault();
             if (!Running)
-                return "(the app is closed)";
+            {
+                // Without an iOS head, the pages on the iOS platform stand-in are the screen.
+                if (FormsPlatform.RuntimePlatform != Xamarin.Forms.Device.iOS || root == null)
+                    return "(the app is closed)";
+                Render(root, text, "");
+                return text.ToString().TrimEnd();
+            }
             var top = AndroidSystem.Top;
             var forms = AndroidSystem.Activities.LastOrDefault(a => a is Xamarin.Forms.Platform.Android.FormsAppCompatActivity);
             text.AppendLine("== " + (forms ?? top).GetType().Name);
-            var root = FormsPlatform.Shown.FirstOrDefault();
             if (forms != null && root != null)
                 Render(root, text, "");
             if (top != forms)

@@ -21,6 +21,9 @@ namespace ResearchMobile.Tests
         {
             // The app's assembly is loaded before anything registers dependencies, as on the phone.
             App = typeof(ResearchMobile.Droid.MainActivity).Assembly;
+            // A new phone process: no page of an earlier test still listens for messages.
+            typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static)
+                .Invoke(Xamarin.Forms.MessagingCenter.Instance, null);
             Phone.Reset();
             Phone.Storage = Path.Combine(Path.GetTempPath(), "research-mobile-tests", Guid.NewGuid().ToString("N"));
             FormsPlatform.RuntimePlatform = platform;
@@ -54,6 +57,23 @@ namespace ResearchMobile.Tests
             Start();
             if (Screen.Contains("[Get Started]"))
                 Device.Tap("Get Started");
+        }
+
+        /// <summary>
+        /// Starts the shared app on the Forms platform stand-in set to iOS, where no iOS head exists:
+        /// the platform shows the app's pages, the test plays the absent iOS renderers.
+        /// </summary>
+        public ResearchMobile.App StartOniOS()
+        {
+            ResearchMobile.App app = null;
+            MainLooper.Run(() =>
+            {
+                FormsPlatform.Init();
+                app = new ResearchMobile.App();
+                FormsPlatform.Load(app);
+                app.SendStart();
+            });
+            return app;
         }
 
         /// <summary>The app stops as at the end of the device's input, then starts again on the same storage.</summary>
