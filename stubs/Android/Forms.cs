@@ -4,21 +4,9 @@
 // them out at the screen size, sends Appearing and Disappearing as they come and go, creates the
 // exported renderers of their views, answers alerts, and routes hardware back.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Runtime.Serialization;
-using System.Security.Cryptography;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Stubs;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
 namespace Xamarin.Forms
