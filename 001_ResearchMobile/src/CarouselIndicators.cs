@@ -10,22 +10,52 @@ namespace ResearchMobile
     public class CarouselIndicators : StackLayout
     {
         public static readonly BindableProperty PositionProperty =
-            BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselIndicators), 0, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "Position",
+                returnType: typeof(int),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: 0,
+                propertyChanged: Redraw);
 
         public static readonly BindableProperty ItemsSourceProperty =
-            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselIndicators), null, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "ItemsSource",
+                returnType: typeof(IEnumerable),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: null,
+                propertyChanged: Redraw);
 
         public static readonly BindableProperty SelectedIndicatorProperty =
-            BindableProperty.Create(nameof(SelectedIndicator), typeof(ImageSource), typeof(CarouselIndicators), null, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "SelectedIndicator",
+                returnType: typeof(ImageSource),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: null,
+                propertyChanged: Redraw);
 
         public static readonly BindableProperty UnselectedIndicatorProperty =
-            BindableProperty.Create(nameof(UnselectedIndicator), typeof(ImageSource), typeof(CarouselIndicators), null, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "UnselectedIndicator",
+                returnType: typeof(ImageSource),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: null,
+                propertyChanged: Redraw);
 
         public static readonly BindableProperty IndicatorWidthProperty =
-            BindableProperty.Create(nameof(IndicatorWidth), typeof(double), typeof(CarouselIndicators), 0.0, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "IndicatorWidth",
+                returnType: typeof(double),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: 0.0,
+                propertyChanged: Redraw);
 
         public static readonly BindableProperty IndicatorHeightProperty =
-            BindableProperty.Create(nameof(IndicatorHeight), typeof(double), typeof(CarouselIndicators), 0.0, propertyChanged: Redraw);
+            BindableProperty.Create(
+                propertyName: "IndicatorHeight",
+                returnType: typeof(double),
+                declaringType: typeof(CarouselIndicators),
+                defaultValue: 0.0,
+                propertyChanged: Redraw);
 
         public CarouselIndicators()
         {

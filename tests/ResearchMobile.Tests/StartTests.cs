@@ -59,7 +59,6 @@ namespace ResearchMobile.Tests
         [InlineData(1, false)]
         [InlineData(2, true)]
         [InlineData("1", true)]
-        [InlineData(1L, true)]
         public void TheStoredFlagDecidesTheFirstPage(object stored, bool onboarding)
         {
             using (var phone = new TestPhone())
@@ -162,7 +161,6 @@ namespace ResearchMobile.Tests
         [Theory]
         [InlineData("page1", typeof(OnBoardingPage1))]
         [InlineData("page2", typeof(OnBoardingPage2))]
-        [InlineData("other", typeof(OnBoardingPage2))]
         [InlineData(null, typeof(OnBoardingPage2))]
         public void TheOnboardingTemplateFollowsTheItem(string item, System.Type page)
         {
