@@ -148,7 +148,6 @@ namespace Stubs
     public static class AndroidSystem
     {
         public static readonly List<Activity> Activities = new List<Activity>();
-        public static Application App { get; private set; }
         public static event Action<string> ActivityChanged;
 
         public static Activity Top => Activities.LastOrDefault();
@@ -163,11 +162,11 @@ namespace Stubs
             Activities.Clear();
             var types = appAssembly.GetTypes();
             var appType = types.First(t => t.IsDefined(typeof(ApplicationAttribute), false));
-            App = (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
-            Application.Context = App;
-            App.OnCreate();
+            var app = (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            Application.Context = app;
+            app.OnCreate();
             var launcher = types.First(t => t.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.MainLauncher));
-            Start(new Intent(App, launcher));
+            Start(new Intent(app, launcher));
         }
 
         public static void Start(Intent intent)

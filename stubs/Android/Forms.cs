@@ -14,13 +14,11 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static Context Context { get; private set; }
-        public static bool IsInitialized { get; private set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
             FormsPlatform.Init();
-            IsInitialized = true;
         }
     }
 }

@@ -27,8 +27,6 @@ namespace Stubs
         static Application application;
         static Size screen;
 
-        public static IReadOnlyList<Page> ModalStack => modals;
-
         public static void Init()
         {
             Device.PlatformServices = new PlatformServices();

@@ -90,8 +90,6 @@ namespace Plugin.FirebasePushNotification
         public static CrossFirebasePushNotification Current { get; } = new CrossFirebasePushNotification();
 
         public event FirebasePushNotificationDataEventHandler OnNotificationReceived;
-
-        public bool HasReceivedHandler => OnNotificationReceived != null;
     }
 }
 

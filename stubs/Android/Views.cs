@@ -82,9 +82,6 @@ namespace Android.Views
         {
         }
 
-        /// <summary>A finger on the view.</summary>
-        public void SendTouch() => Touch?.Invoke(this, new TouchEventArgs(new MotionEvent()));
-
         public class TouchEventArgs : EventArgs
         {
             public TouchEventArgs(MotionEvent e) => Event = e;

@@ -9,11 +9,8 @@ namespace Microsoft.AppCenter
     {
         public static readonly List<Type> StartedServices = new List<Type>();
 
-        public static string AppSecret { get; private set; }
-
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
             StartedServices.AddRange(services);
         }
     }
