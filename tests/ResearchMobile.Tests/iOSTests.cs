@@ -20,6 +20,15 @@ namespace ResearchMobile.Tests
 
         static T Shown<T>() where T : Page => FormsPlatform.Shown.OfType<T>().Single();
 
+        /// <summary>A run after the onboarding was seen: the stored flag leads to the splash.</summary>
+        static App StartPastOnboarding(TestPhone phone)
+        {
+            var app = phone.StartOniOS();
+            app.Properties["showOnBoarding"] = 1;
+            MainLooper.Run(app.SendSleep);
+            return phone.StartOniOS();
+        }
+
         static string[] Indicators(OnBoardingPage page) =>
             page.FindByName<CarouselIndicators>("indicator").Children.Cast<Image>().Select(i => ((FileImageSource)i.Source).File).ToArray();
 
@@ -56,10 +65,7 @@ namespace ResearchMobile.Tests
         {
             using (var phone = new TestPhone("iOS"))
             {
-                var app = phone.StartOniOS();
-                app.Properties["showOnBoarding"] = 1;
-                MainLooper.Run(app.SendSleep);
-                app = phone.StartOniOS();
+                var app = StartPastOnboarding(phone);
                 var splash = Shown<SplashPage>();
                 var video = (CustomVideoPlayer)((StackLayout)splash.Content).Children.Single();
                 Assert.Equal("splashanimation.mp4", video.FileName);
@@ -84,10 +90,7 @@ namespace ResearchMobile.Tests
             using (var phone = new TestPhone("iOS"))
             using (var service = new TestService())
             {
-                var app = phone.StartOniOS();
-                app.Properties["showOnBoarding"] = 1;
-                MainLooper.Run(app.SendSleep);
-                app = phone.StartOniOS();
+                StartPastOnboarding(phone);
                 var video = (CustomVideoPlayer)((StackLayout)Shown<SplashPage>().Content).Children.Single();
                 MainLooper.Run(() => { video.PlayingCommand.Execute(null); video.OnFinish(video, EventArgs.Empty); });
                 var landing = Shown<LandingPage>();
