@@ -155,10 +155,7 @@ namespace Stubs
         /// <summary>Starts the app as the launcher does: its [Application] class, then its MainLauncher activity.</summary>
         public static void Launch(System.Reflection.Assembly appAssembly)
         {
-            // The app's files folder is its home, with the documents folder inside.
-            var home = Path.Combine(Phone.Storage, "files");
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            System.Environment.SetEnvironmentVariable("HOME", home);
+            UseStorage();
             Activities.Clear();
             var types = appAssembly.GetTypes();
             var appType = types.First(t => t.IsDefined(typeof(ApplicationAttribute), false));
@@ -167,6 +164,14 @@ namespace Stubs
             app.OnCreate();
             var launcher = types.First(t => t.GetCustomAttributes(typeof(ActivityAttribute), false).Cast<ActivityAttribute>().Any(a => a.MainLauncher));
             Start(new Intent(app, launcher));
+        }
+
+        /// <summary>The app's files folder in the phone's storage becomes its home, with the documents folder inside.</summary>
+        public static void UseStorage()
+        {
+            var home = Path.Combine(Phone.Storage, "files");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            System.Environment.SetEnvironmentVariable("HOME", home);
         }
 
         public static void Start(Intent intent)

@@ -107,7 +107,8 @@ namespace Stubs
                 MainLooper.Post(Sync);
         }
 
-        static IEnumerable<Element> Tree(Element element)
+        /// <summary>An element and all its descendants.</summary>
+        public static IEnumerable<Element> Tree(Element element)
         {
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())

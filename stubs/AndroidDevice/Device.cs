@@ -98,10 +98,7 @@ namespace Stubs
 
         /// <summary>The views of the shown pages of a type.</summary>
         public IEnumerable<T> Views<T>() where T : Element =>
-            MainLooper.Read(() => FormsPlatform.Shown.OfType<ContentPage>().SelectMany(Tree).OfType<T>().ToList());
-
-        static IEnumerable<Element> Tree(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
+            MainLooper.Read(() => FormsPlatform.Shown.OfType<ContentPage>().SelectMany(FormsPlatform.Tree).OfType<T>().ToList());
 
         /// <summary>The screen as text, and what on it can be tapped.</summary>
         public string Screen() => MainLooper.Read(Draw);

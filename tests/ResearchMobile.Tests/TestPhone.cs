@@ -30,9 +30,7 @@ namespace ResearchMobile.Tests
             Build.VERSION.SdkInt = BuildVersionCodes.R;
             Microsoft.AppCenter.AppCenter.StartedServices.Clear();
             System.Environment.SetEnvironmentVariable("RESEARCH_DATA_URL", "http://127.0.0.1:9/data/research-data");
-            var home = Path.Combine(Phone.Storage, "files");
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            System.Environment.SetEnvironmentVariable("HOME", home);
+            AndroidSystem.UseStorage();
             Device = new Stubs.Device(Output);
         }
 
