@@ -301,7 +301,7 @@ namespace ResearchMobile
                 // how this page was loaded; any exception from index 0 falls back to index 1.
                 try
                 {
-                    mdp = Application.Current.MainPage.Navigation.NavigationStack[0] as MasterDetailPage;
+                    mdp = (MasterDetailPage)Application.Current.MainPage.Navigation.NavigationStack[0];
                 }
                 catch(Exception ex)
                 {

@@ -29,7 +29,7 @@ namespace ResearchMobile
             }
         }
 
-        void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        async void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             var item = e.SelectedItem as MasterPageItem;
             if (item != null)
@@ -61,12 +61,11 @@ namespace ResearchMobile
                     case "ResearchMobile.ContactUsPage":
                         try
                         {
-                            Xamarin.Essentials.Launcher.OpenAsync(new Uri(Uri.EscapeUriString("mailto:webmaster@research-portal.example?subject=EconomyNow App")));
+                            await Xamarin.Essentials.Launcher.OpenAsync(new Uri(Uri.EscapeUriString("mailto:webmaster@research-portal.example?subject=EconomyNow App")));
                         }
                         catch (Exception inner)
                         {
-                            // Only the inner exception is written to the console.
-                            System.Console.WriteLine(inner.InnerException);
+                            System.Console.WriteLine(inner);
                         };
                         GoBackToLandingPageAsync();
                         break;

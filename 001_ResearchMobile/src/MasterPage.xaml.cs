@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ResearchMobile.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -33,9 +34,9 @@ namespace ResearchMobile
             try
             {
                 // Expects the MasterDetailPage at the bottom of the main navigation stack; an
-                // empty stack throws here and the second slot is tried instead.
+                // empty stack or another page there throws here and the second slot is tried instead.
                 mdp =
-                    Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[0] as MasterDetailPage;
+                    (MasterDetailPage)Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[0];
 
 
             }
@@ -44,11 +45,13 @@ namespace ResearchMobile
                 Console.WriteLine(ex.Message);
 
                 mdp =
-                    Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[1] as MasterDetailPage;
+                    Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.ElementAtOrDefault(1) as MasterDetailPage;
 
 
             }
-            // Throws if neither slot held a MasterDetailPage.
+            // Nothing to do if neither slot held a MasterDetailPage.
+            if (mdp == null)
+                return;
             mdp.IsPresented = false;
             await mdp.Detail.Navigation.PopToRootAsync();
         }

@@ -29,7 +29,7 @@ namespace ResearchMobile
                 mainPage = new MainPage();
             });
             landingPageLoadTask.Start();
-            landingPageLoadTask.Wait();
+            await landingPageLoadTask;
 
             try
             {

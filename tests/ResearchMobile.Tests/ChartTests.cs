@@ -91,6 +91,26 @@ namespace ResearchMobile.Tests
         }
 
         [Fact]
+        public void AnUnknownKeyOpensNoSiteAndShowsTheUnavailableText()
+        {
+            using (var phone = new TestPhone())
+            using (var service = new TestService())
+            {
+                service.Edit("\"IconAlias\": \"GDPNow\"", "\"IconAlias\": \"GDPNow2\"", DateTime.UtcNow);
+                phone.StartAtList();
+                phone.Device.Tap("GDPNow Estimate");
+
+                phone.Device.Tap("Website");
+                Assert.Empty(Phone.Shown);
+                phone.Device.Tap("About");
+                Assert.Contains("web view: data:text/html,<h1>The web page is currently unavailable.", phone.Screen);
+                phone.Device.Tap("close");
+                phone.Device.Tap("Resources");
+                Assert.Contains("web view: data:text/html,<h1>The web page is currently unavailable.", phone.Screen);
+            }
+        }
+
+        [Fact]
         public void LandscapeGivesTheChartTheScreenAndPortraitRestoresTheButtons()
         {
             using (var phone = AtChart())
@@ -153,7 +173,7 @@ namespace ResearchMobile.Tests
         [Theory]
         [InlineData("BIE", "https://www.econresearch.example/research/inflationproject/bie", "chart.aspx", "resources.aspx", false)]
         [InlineData("GDPNow", GdpNow, "chart.aspx", "resources.aspx", true)]
-        [InlineData("GDP Now", GdpNow, "chart.aspx", "resources.aspx", false)]
+        [InlineData("GDP Now", GdpNow, "chart.aspx", "resources.aspx", true)]
         [InlineData("LRFU", "https://www.econresearch.example/chcs/labor-report-first-look", "chart-unemployment.aspx", "resources.aspx", false)]
         [InlineData("LRF-P", "https://www.econresearch.example/chcs/labor-report-first-look", "chart-employment.aspx", "resources.aspx", false)]
         [InlineData("MPT", "https://www.econresearch.example/cenfis/market-probability-tracker", "chart.aspx", "resources.aspx", false)]

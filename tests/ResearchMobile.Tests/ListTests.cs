@@ -130,6 +130,24 @@ namespace ResearchMobile.Tests
             }
         }
 
+        [Theory]
+        [InlineData(false, "0.0%")]
+        [InlineData(true, "1.0%")]
+        public async Task AnEmptyAnswerLeavesThePlaceholderOrTheSavedCopy(bool saved, string shown)
+        {
+            using (new TestPhone())
+            using (var service = new TestService())
+            {
+                File.WriteAllText(service.DataFile, "");
+                if (saved)
+                    File.WriteAllText(TestPhone.SavedCopy, Payload("2026-12-01T10:00:00", ("GDPNow Estimate", "Macroeconomics", "1.0%", "2026-12-01T09:00:00")));
+
+                var groups = await Load();
+
+                Assert.Equal(shown, groups[0][0].Indicator);
+            }
+        }
+
         [Fact]
         public async Task AnIndicatorOfAnUnknownGroupIsDropped()
         {

@@ -127,6 +127,41 @@ namespace ResearchMobile.Tests
         }
 
         [Fact]
+        public void UnderAnotherPageTheListAndTheMenuFindTheMasterDetailPageInTheSecondSlot()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.StartAtList();
+                MainLooper.Run(() => Application.Current.MainPage.Navigation.InsertPageBefore(new ContentPage(), Application.Current.MainPage.Navigation.NavigationStack[0]));
+
+                phone.Device.Tap("GDPNow Estimate");
+                Assert.Contains("[About]", phone.Screen);
+                phone.Device.Tap("Hamburger.png");
+                phone.Device.Tap("Back to Main");
+
+                Assert.Contains("Last Updated:", phone.Screen);
+                Assert.DoesNotContain("menu:", phone.Screen);
+            }
+        }
+
+        [Fact]
+        public void WithNoNavigationStackBackToMainLeavesTheMenuAsItIs()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.StartAtList();
+                // The app builds its main page off the main thread, as the splash does.
+                var mainPage = System.Threading.Tasks.Task.Run(() => new MainPage { IsPresented = true }).Result;
+                MainLooper.Run(() => Application.Current.MainPage = mainPage);
+
+                phone.Device.Tap("Back to Main");
+
+                Assert.True(phone.Device.Running);
+                Assert.Contains("menu:", phone.Screen);
+            }
+        }
+
+        [Fact]
         public void BackOnTheListClosesTheApp()
         {
             using (var phone = new TestPhone())

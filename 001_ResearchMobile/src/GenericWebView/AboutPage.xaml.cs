@@ -34,7 +34,8 @@ namespace ResearchMobile.GenericWebView
             // The web view takes a Uri object on Android and a string source elsewhere.
             if (Device.RuntimePlatform == "Android")
             {
-                hybridWebView.Uri = new System.Uri(webUri);
+                // An unknown key's unavailable text is no address; it is shown as the page itself.
+                hybridWebView.Uri = Uri.TryCreate(webUri, UriKind.Absolute, out Uri uri) ? uri : new Uri("data:text/html," + Uri.EscapeDataString(webUri));
             }
             else
             {

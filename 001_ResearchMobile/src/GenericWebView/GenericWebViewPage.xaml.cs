@@ -72,9 +72,8 @@ namespace ResearchMobile.GenericWebView
             // arranged once before any turn.
             this.SizeChanged += this.OnRotate;
 
-            // This compares the key as passed in, not the form SetUrl normalised. A key written
-            // with spaces or hyphens therefore leaves IsGDPNow false.
-            if (key == "GDPNow")
+            // The key is compared in the form SetUrl normalises, without spaces or hyphens.
+            if (key.Replace(" ", "").Replace("-", "") == "GDPNow")
             {
                 webViewChart.IsGDPNow = true;
             }
@@ -105,8 +104,12 @@ namespace ResearchMobile.GenericWebView
         /// <param name="e">Arguement of the event</param>
         private void Handle_Website_Clicked(object sender, EventArgs e)
         {
-            // The site opens outside the app through the system launcher.
-            Launcher.OpenAsync(new Uri(this.webUri));
+            // The site opens outside the app through the system launcher. An unknown key leaves
+            // only the unavailable text, which is no address to open.
+            if (Uri.TryCreate(this.webUri, UriKind.Absolute, out Uri uri))
+            {
+                Launcher.OpenAsync(uri);
+            }
         }
 
         /// <summary>
@@ -207,8 +210,9 @@ namespace ResearchMobile.GenericWebView
             catch(Exception ex)
             {
                 // Every failure in capturing, deleting or sharing ends here. It is written to the
-                // console and the user sees nothing.
+                // console and the user is told.
                 System.Console.WriteLine(ex.Message);
+                await this.DisplayAlert("Export failed", "Can not continue, please try again.", "OK");
             }
         }
 

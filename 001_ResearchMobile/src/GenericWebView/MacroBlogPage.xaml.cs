@@ -24,7 +24,8 @@ namespace ResearchMobile.GenericWebView
             // Source, so each platform's renderer reads only the property set for it.
             if (Device.RuntimePlatform == "Android")
             {
-                hybridWebView.Uri = new Uri(webUri);
+                // An unknown key's unavailable text is no address; it is shown as the page itself.
+                hybridWebView.Uri = Uri.TryCreate(webUri, UriKind.Absolute, out Uri uri) ? uri : new Uri("data:text/html," + Uri.EscapeDataString(webUri));
             }
             else
             {

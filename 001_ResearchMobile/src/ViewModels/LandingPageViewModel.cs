@@ -76,12 +76,13 @@ namespace ResearchMobile.ViewModels
                 try
                 {
                     HttpClientHandler handler = new HttpClientHandler();
-                    HttpClient client = new HttpClient(handler);
-                    client.Timeout = TimeSpan.FromSeconds(3);
-                    // The body is read regardless of HTTP status, so an error page reaches the
-                    // caller and only fails later at deserialization.
-                    resultString = await (await client.GetAsync(new Uri(api_url))).Content.ReadAsStringAsync();
-                    client.Dispose();
+                    using (HttpClient client = new HttpClient(handler))
+                    {
+                        client.Timeout = TimeSpan.FromSeconds(3);
+                        // The body is read regardless of HTTP status, so an error page reaches the
+                        // caller and only fails later at deserialization.
+                        resultString = await (await client.GetAsync(new Uri(api_url))).Content.ReadAsStringAsync();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -151,9 +152,9 @@ namespace ResearchMobile.ViewModels
 
             try
             {
-                // A null or empty body makes the deserializer return null rather than throw, so
-                // remote can be null below.
-                remote = JsonConvert.DeserializeObject<RootObject>(jsonString);
+                // A null or empty body makes the deserializer return null rather than throw; the
+                // placeholder takes its place.
+                remote = JsonConvert.DeserializeObject<RootObject>(jsonString) ?? JsonConvert.DeserializeObject<RootObject>(dummyJson);
             }
             catch (Exception ex)
             {
@@ -174,7 +175,7 @@ namespace ResearchMobile.ViewModels
             RootObject local;
             try
             {
-                local = JsonConvert.DeserializeObject<RootObject>(localJsonString);
+                local = JsonConvert.DeserializeObject<RootObject>(localJsonString) ?? JsonConvert.DeserializeObject<RootObject>(dummyJson);
             }
             catch (Exception ex)
             {
