@@ -178,6 +178,8 @@ namespace Stubs
         {
             if (intent.Component == null)
             {
+                if (intent.ExposesFileUri && Build.VERSION.SdkInt >= BuildVersionCodes.N)
+                    throw new FileUriExposedException("file:// URI exposed beyond app through Intent");
                 Phone.Show(intent.Describe());
                 return;
             }

@@ -1,5 +1,6 @@
 // Stand-in of Android.Content, Android.OS, Android.Runtime, Android.Net, Android.Provider,
-// Android.Util, Android.Widget and Java.IO: the members the app calls, over the phone's storage folder.
+// Android.Util, Android.Widget, Java.IO and AndroidX's FileProvider: the members the app calls, over
+// the phone's storage folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +51,9 @@ namespace Android.Content
             Component = type;
         }
 
+        /// <summary>A file:// URI handed to another app, here or in the intent a chooser offers.</summary>
+        public bool ExposesFileUri => Extras.Values.Any(v => v is Intent inner ? inner.ExposesFileUri : v is Android.Net.Uri uri && uri.ToString().StartsWith("file://"));
+
         public Type Component { get; }
         public string Action { get; private set; }
         public string Type { get; private set; }
@@ -76,7 +80,8 @@ namespace Android.Content
         {
             if (Action == ActionChooser)
                 return "share chooser: " + ((Intent)Extras[ExtraIntent]).Describe();
-            return string.Join(" ", new[] { Action, Type }.Concat(Extras.Values.Select(v => v.ToString())).Where(s => !string.IsNullOrEmpty(s)));
+            var grant = Flags.HasFlag(ActivityFlags.GrantReadUriPermission) ? "(read granted)" : null;
+            return string.Join(" ", new[] { Action, Type }.Concat(Extras.Values.Select(v => v.ToString())).Append(grant).Where(s => !string.IsNullOrEmpty(s)));
         }
     }
 
@@ -156,6 +161,17 @@ namespace Android.OS
     public class Bundle : Java.Lang.Object, IParcelable
     {
         public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
+
+        public void PutParcelable(string key, IParcelable value) => Values[key] = value;
+        public Java.Lang.Object GetParcelable(string key) => Values.TryGetValue(key, out var value) ? (Java.Lang.Object)value : null;
+    }
+
+    /// <summary>Thrown from API 24 on when an intent hands a file:// URI to another app.</summary>
+    public class FileUriExposedException : Exception
+    {
+        public FileUriExposedException(string message) : base(message)
+        {
+        }
     }
 
     public class PersistableBundle : Java.Lang.Object
@@ -164,6 +180,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        N = 24,
         NMr1 = 25,
         O = 26,
         Q = 29,
@@ -338,5 +355,24 @@ namespace Java.IO
         public File(string path) => AbsolutePath = path;
 
         public string AbsolutePath { get; }
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    /// <summary>
+    /// Hands out content:// URIs for the app's files, named by their path in the phone's storage;
+    /// a file outside it has no root the provider serves.
+    /// </summary>
+    public class FileProvider : Java.Lang.Object
+    {
+        public static Android.Net.Uri GetUriForFile(Android.Content.Context context, string authority, Java.IO.File file)
+        {
+            var root = Path.GetFullPath(Phone.Storage) + Path.DirectorySeparatorChar;
+            var path = Path.GetFullPath(file.AbsolutePath);
+            if (!path.StartsWith(root))
+                throw new ArgumentException("Failed to find configured root that contains " + path);
+            return Android.Net.Uri.Parse("content://" + authority + "/" + path.Substring(root.Length).Replace(Path.DirectorySeparatorChar, '/'));
+        }
     }
 }

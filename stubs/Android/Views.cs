@@ -27,6 +27,11 @@ namespace Android.Views
     {
     }
 
+    public class AbsSavedState : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public static readonly AbsSavedState EmptyState = new AbsSavedState();
+    }
+
     public class MotionEvent : Java.Lang.Object
     {
     }
@@ -34,6 +39,8 @@ namespace Android.Views
     public class Display : Java.Lang.Object
     {
         public SurfaceOrientation Rotation => (SurfaceOrientation)(Phone.Rotation / 90 % 4);
+        public int Width => Phone.ScreenWidthPixels;
+        public int Height => Phone.ScreenHeightPixels;
     }
 
     public interface IWindowManager
@@ -72,10 +79,13 @@ namespace Android.Views
         {
         }
 
-        protected virtual Android.OS.IParcelable OnSaveInstanceState() => new Android.OS.Bundle();
+        /// <summary>A view's own state is a saved-state object, never a Bundle, and it takes back only that.</summary>
+        protected virtual Android.OS.IParcelable OnSaveInstanceState() => AbsSavedState.EmptyState;
 
         protected virtual void OnRestoreInstanceState(Android.OS.IParcelable state)
         {
+            if (!(state is AbsSavedState))
+                throw new ArgumentException("Wrong state class, expecting View State but received " + state?.GetType().Name);
         }
 
         protected virtual void OnCreateContextMenu(IContextMenu menu)

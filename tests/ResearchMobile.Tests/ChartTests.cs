@@ -5,6 +5,7 @@ using System.Reflection;
 using ResearchMobile.Controls;
 using ResearchMobile.Droid.Helpers;
 using ResearchMobile.Droid.Platform;
+using ResearchMobile.Droid.Renderers;
 using ResearchMobile.GenericWebView;
 using ResearchMobile.Interfaces;
 using Stubs;
@@ -166,7 +167,7 @@ namespace ResearchMobile.Tests
                 var native = NativeChart(phone);
                 Assert.Equal(native.Width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
                 Assert.Equal(native.Height, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
-                Assert.Equal("share chooser: android.intent.action.SEND image/png file://" + exports[0], Phone.Shown.Last());
+                Assert.Equal("share chooser: android.intent.action.SEND image/png " + Provided(exports[0]) + " (read granted)", Phone.Shown.Last());
             }
         }
 
@@ -201,18 +202,60 @@ namespace ResearchMobile.Tests
         }
 
         [Theory]
-        [InlineData("/x/chart.pdf", "application/pdf")]
-        [InlineData("/x/EconNow_1.PNG", "image/png")]
-        [InlineData("/x/chart", "application/octetstream")]
-        public void ShareTakesTheContentTypeFromTheExtension(string path, string type)
+        [InlineData("chart.pdf", "application/pdf")]
+        [InlineData("EconNow_1.PNG", "image/png")]
+        [InlineData("chart", "application/octet-stream")]
+        public void ShareTakesTheContentTypeFromTheExtension(string name, string type)
         {
             using (var phone = new TestPhone())
             {
                 phone.Start();
+                var path = Path.Combine(new FileStore().GetFilePath(), name);
 
                 MainLooper.Run(() => new Share().Show("", "", path));
 
-                Assert.Equal("share chooser: android.intent.action.SEND " + type + " file://" + path, Phone.Shown.Last());
+                Assert.Equal("share chooser: android.intent.action.SEND " + type + " " + Provided(path) + " (read granted)", Phone.Shown.Last());
+            }
+        }
+
+        /// <summary>The address the app's file provider gives a file in the phone's storage.</summary>
+        static string Provided(string path) =>
+            "content://com.researchmobile.economynow.fileprovider/" + Path.GetRelativePath(Phone.Storage, path);
+
+        [Fact]
+        public void APageThatFinishesBeforeTheProgressDialogSubscribesStillClosesIt()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.Start();
+                var client = new CustomWebViewRenderer.MyWebViewClient();
+                var view = new Android.Webkit.WebView(Android.App.Application.Context);
+
+                MainLooper.Run(() =>
+                {
+                    client.OnPageStarted(view, GdpNow + "/app/chart.aspx", null);
+                    client.OnPageFinished(view, GdpNow + "/app/chart.aspx");
+                });
+
+                Assert.IsType<ResearchMobile.Droid.MainActivity>(Assert.Single(AndroidSystem.Activities));
+            }
+        }
+
+        [Fact]
+        public void TheChartKeepsItsViewStateAndAddressAcrossASaveAndRestore()
+        {
+            using (var phone = AtChart())
+            {
+                var renderer = FormsPlatform.GetRenderer(phone.Device.Views<CustomWebView>().Single());
+                var save = typeof(Android.Views.View).GetMethod("OnSaveInstanceState", BindingFlags.NonPublic | BindingFlags.Instance);
+                var restore = typeof(Android.Views.View).GetMethod("OnRestoreInstanceState", BindingFlags.NonPublic | BindingFlags.Instance);
+                Android.OS.Bundle state = null;
+
+                MainLooper.Run(() => state = (Android.OS.Bundle)save.Invoke(renderer, null));
+                MainLooper.Run(() => restore.Invoke(renderer, new object[] { state }));
+
+                Assert.Equal(GdpNow + "/app/chart.aspx", state.Values["url"]);
+                Assert.Contains("web view: " + GdpNow + "/app/chart.aspx", phone.Screen);
             }
         }
 

@@ -31,11 +31,9 @@ namespace ResearchMobile.Droid.Helpers
         {
             IWindowManager windowsManager = Android.App.Application.Context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
 
-            SurfaceOrientation orientation = windowsManager.DefaultDisplay.Rotation;
-
-            // Treats rotations 0 and 180 as portrait and 90 and 270 as landscape. On devices whose
-            // natural orientation is landscape, this reports the opposite.
-            bool isPortrait = orientation == SurfaceOrientation.Rotation180 || orientation == SurfaceOrientation.Rotation0;
+            // The display's current size tells the orientation whichever way the device is held
+            // naturally; on a tablet that is naturally landscape, rotations 0 and 180 are landscape.
+            bool isPortrait = windowsManager.DefaultDisplay.Height >= windowsManager.DefaultDisplay.Width;
 
             if (isPortrait)
             {

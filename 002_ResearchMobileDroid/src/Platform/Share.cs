@@ -68,17 +68,17 @@ namespace ResearchMobile.Droid.Platform
             {
                 case "pdf": contentType = "application/pdf"; break;
                 case "png": contentType = "image/png"; break;
-                default: contentType = "application/octetstream"; break;
+                default: contentType = "application/octet-stream"; break;
             }
 
             var sendIntent = new Intent();
             sendIntent.SetAction(Intent.ActionSend);
             sendIntent.SetType(contentType);
-            sendIntent.PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse("file://" + filePath));
+            // From API 24 another app may only get the file through the app's provider, with the
+            // read grant kept beside NewTask.
+            sendIntent.PutExtra(Intent.ExtraStream, AndroidX.Core.Content.FileProvider.GetUriForFile(_context, "com.researchmobile.economynow.fileprovider", new Java.IO.File(filePath)));
             sendIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
-            // SetFlags replaces the flags set above, so the read-permission grant is dropped from
-            // the inner intent.
-            sendIntent.SetFlags(ActivityFlags.NewTask);
+            sendIntent.AddFlags(ActivityFlags.NewTask);
             Intent intent = Intent.CreateChooser(sendIntent, title ?? string.Empty);
             // The chooser is also started from the application context, so it needs NewTask as
             // well.

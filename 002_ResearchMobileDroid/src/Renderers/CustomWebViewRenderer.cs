@@ -119,16 +119,16 @@ namespace ResearchMobile.Droid.Renderers
 
         protected override IParcelable OnSaveInstanceState()
         {
-            var state = base.OnSaveInstanceState();
-            // Stores the WebView state into the base state bundle; the cast fails if the base
-            // state is not a Bundle.
-            Control.SaveState((Bundle)state);
-            return base.OnSaveInstanceState();
+            var state = new Bundle();
+            // Stores the base view state and the WebView state together in one bundle.
+            state.PutParcelable("base", base.OnSaveInstanceState());
+            Control.SaveState(state);
+            return state;
         }
 
         protected override void OnRestoreInstanceState(IParcelable state)
         {
-            base.OnRestoreInstanceState(state);
+            base.OnRestoreInstanceState((IParcelable)((Bundle)state).GetParcelable("base"));
             Control.RestoreState((Bundle)state);
         }
 
@@ -143,6 +143,7 @@ namespace ResearchMobile.Droid.Renderers
             /// </summary>
             public override void OnPageStarted(WebView view, string url, Bitmap favicon)
             {
+                pageLoading = true;
                 intent.AddFlags(ActivityFlags.NewTask);
                 Application.Context.StartActivity(intent);
 
@@ -161,6 +162,7 @@ namespace ResearchMobile.Droid.Renderers
                 base.OnPageFinished(view, url);
 
                 //網頁讀取完成後會呼叫此行
+                pageLoading = false;
                 MessagingCenter.Send<string>("", "stopProgressBar");
             }
 
@@ -201,12 +203,18 @@ namespace ResearchMobile.Droid.Renderers
                     MessagingCenter.Unsubscribe<string>(this, "stopProgressBar");
                     Finish();
                 });
+                // A page that finished before this subscription sent its message to no one.
+                if (!pageLoading)
+                {
+                    MessagingCenter.Send<string>("", "stopProgressBar");
+                }
             }
         }
 
         public static WebView shareView;
         public static int webViewHeight;
         public static int webViewWidth;
+        private static bool pageLoading;
         private string url;
         private bool hasTouchEvent = false;
         private bool isGDPNow = false;
@@ -273,7 +281,7 @@ namespace ResearchMobile.Droid.Renderers
             }
             catch (Exception e)
             {
-                System.Console.WriteLine(e.InnerException);
+                System.Console.WriteLine(e);
                 // Removes a half-written MediaStore row so a failed save leaves no empty entry.
                 if (tempUri != null)
                     resolver.Delete(tempUri, null, null);
@@ -287,8 +295,8 @@ namespace ResearchMobile.Droid.Renderers
         }
 
         /// <summary>
-        /// Writes the last captured page as a PNG to filePath; errors are logged and swallowed, so
-        /// the caller sees no failure.
+        /// Writes the last captured page as a PNG to filePath; errors are logged and thrown on to
+        /// the caller.
         /// </summary>
         public void ExportWebViewAsImage(string filePath)
         {
@@ -320,9 +328,10 @@ namespace ResearchMobile.Droid.Renderers
             }
             catch (Exception e)
             {
-                System.Console.WriteLine(e.InnerException);
+                System.Console.WriteLine(e);
                 bitmap?.Dispose();
                 canvas?.Dispose();
+                throw;
             }
         }
 
