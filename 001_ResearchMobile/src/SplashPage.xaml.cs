@@ -72,7 +72,7 @@ namespace ResearchMobile
         private async void Handle_OnFinishAsync(object sender, EventArgs e)
         {
             // mainPage is set only once this task completes.
-            landingPageLoadTask.Wait();
+            await landingPageLoadTask;
 
             try
             {
