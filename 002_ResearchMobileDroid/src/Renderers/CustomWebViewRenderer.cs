@@ -86,7 +86,7 @@ namespace ResearchMobile.Droid.Renderers
 
                 // Only URL sources are read; with any other source the previous url field is
                 // loaded again.
-                var url = ((Xamarin.Forms.WebView)e.NewElement).Source as UrlWebViewSource;
+                var url = e.NewElement.Source as UrlWebViewSource;
                 if (url != null)
                 {
                     this.url = url.Url;
@@ -230,7 +230,7 @@ namespace ResearchMobile.Droid.Renderers
         {
             Bitmap bitmap = null;
             Canvas canvas = null;
-            string t = "image/png";
+            string mimeType = "image/png";
             ContentResolver resolver = null;
             Android.Net.Uri tempUri = null;
 
@@ -241,20 +241,19 @@ namespace ResearchMobile.Droid.Renderers
                 bitmap = Bitmap.CreateBitmap(webViewWidth, webViewHeight, Bitmap.Config.Argb8888);
                 canvas = new Canvas(bitmap);
                 Paint paint = new Paint();
-                int h = bitmap.Height;
-                canvas.DrawBitmap(bitmap, 0, h, paint);
+                canvas.DrawBitmap(bitmap, 0, bitmap.Height, paint);
                 shareView.Draw(canvas);
-                using (MemoryStream stream2 = new MemoryStream())
+                using (MemoryStream stream = new MemoryStream())
                 {
-                    bitmap.Compress(Bitmap.CompressFormat.Png, 0, stream2);
-                    byte[] bitmapData = stream2.ToArray();
+                    bitmap.Compress(Bitmap.CompressFormat.Png, 0, stream);
+                    byte[] bitmapData = stream.ToArray();
                 }
                 resolver = Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext.ContentResolver;
                 ContentValues contentValues = new ContentValues();
                 // RelativePath is honored by MediaStore only on API 29 and later.
                 string relativeLocation = Environment.DirectoryPictures + Java.IO.File.Separator + "EconomyNow";
                 contentValues.Put(MediaStore.MediaColumns.BucketDisplayName, "EconomyNow");
-                contentValues.Put(MediaStore.IMediaColumns.MimeType, t);
+                contentValues.Put(MediaStore.IMediaColumns.MimeType, mimeType);
                 contentValues.Put(MediaStore.IMediaColumns.RelativePath, relativeLocation);
 
                     var contentUri = MediaStore.Images.Media.ExternalContentUri;
@@ -268,10 +267,10 @@ namespace ResearchMobile.Droid.Renderers
               contentValues.Put(MediaStore.MediaColumns.DisplayName, fileName);
 
                     tempUri = resolver.Insert(contentUri, contentValues);
-                    using (var outSrsstream2 = resolver.OpenOutputStream(tempUri))
+                    using (var outputStream = resolver.OpenOutputStream(tempUri))
                     {
                         // PNG is lossless, so the quality value 0 has no effect.
-                        if (!bitmap.Compress(Bitmap.CompressFormat.Png, 0, outSrsstream2))
+                        if (!bitmap.Compress(Bitmap.CompressFormat.Png, 0, outputStream))
                             throw new System.IO.IOException("Saving chart failed.");
                     }
 
@@ -308,8 +307,7 @@ namespace ResearchMobile.Droid.Renderers
                 bitmap = Bitmap.CreateBitmap(webViewWidth, webViewHeight, Bitmap.Config.Argb8888);
                 canvas = new Canvas(bitmap);
                 Paint paint = new Paint();
-                int h = bitmap.Height;
-                canvas.DrawBitmap(bitmap, 0, h, paint);
+                canvas.DrawBitmap(bitmap, 0, bitmap.Height, paint);
                 shareView.Draw(canvas);
                 byte[] bitmapData;
                 using (MemoryStream stream = new MemoryStream())
@@ -318,9 +316,8 @@ namespace ResearchMobile.Droid.Renderers
                     bitmapData = stream.ToArray();
                 }
 
-                // Path.Combine with one argument returns it as is, so filePath must be the full
-                // file name.
-                System.IO.File.WriteAllBytes(System.IO.Path.Combine(filePath), bitmapData);
+                // filePath must be the full file name.
+                System.IO.File.WriteAllBytes(filePath, bitmapData);
 
                 bitmap.Dispose();
                 canvas.Dispose();
