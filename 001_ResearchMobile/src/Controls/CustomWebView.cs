@@ -4,11 +4,7 @@ namespace ResearchMobile.Controls
 {
     public class CustomWebView : WebView
     {
-        /// <summary>
-        /// The registered property name differs from the field name, and a binding by name must use
-        /// the string.
-        /// </summary>
-        public static readonly BindableProperty RefreshTrigerProperty =
+        public static readonly BindableProperty RefreshRequestedProperty =
             BindableProperty.Create(
                 propertyName: "RefreshRequested",
                 returnType: typeof(bool),
@@ -33,11 +29,11 @@ namespace ResearchMobile.Controls
         {
             get
             {
-                return (bool)GetValue(RefreshTrigerProperty);
+                return (bool)GetValue(RefreshRequestedProperty);
             }
             set
             {
-                SetValue(RefreshTrigerProperty, value);
+                SetValue(RefreshRequestedProperty, value);
             }
         }
 

@@ -20,7 +20,7 @@ namespace ResearchMobile.GenericWebView
         /// <summary>
         /// Command to refresh the view.
         /// </summary>
-        private ICommand RefreshCommnad { get; set; }
+        private ICommand RefreshCommand { get; set; }
 
         /// <summary>
         /// web resource url.

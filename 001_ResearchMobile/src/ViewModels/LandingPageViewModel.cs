@@ -183,31 +183,31 @@ namespace ResearchMobile.ViewModels
                 local = JsonConvert.DeserializeObject<RootObject>(dummyJson);
             }
 
-            DateTime olderDate, latterDate;
+            DateTime localDate, remoteDate;
 
             // Timestamps arrive as Eastern wall-clock time; a failed parse leaves
             // DateTime.MinValue, which still converts.
-            DateTime.TryParseExact(local.TimeStamp, pattern, null, System.Globalization.DateTimeStyles.None, out olderDate);
+            DateTime.TryParseExact(local.TimeStamp, pattern, null, System.Globalization.DateTimeStyles.None, out localDate);
 
             // This zone ID is an IANA name; lookups on platforms that only know Windows IDs throw
             // here.
             TimeZoneInfo localZone = TimeZoneInfo.FindSystemTimeZoneById("America/New_York");
 
             // convert to UTC
-            DateTime utcEvent = System.TimeZoneInfo.ConvertTimeToUtc(olderDate, localZone);
+            DateTime utcEvent = System.TimeZoneInfo.ConvertTimeToUtc(localDate, localZone);
             // convert to localtime
-            olderDate = utcEvent.ToLocalTime();
+            localDate = utcEvent.ToLocalTime();
 
-            DateTime.TryParseExact(remote.TimeStamp, pattern, null, System.Globalization.DateTimeStyles.None, out latterDate);
+            DateTime.TryParseExact(remote.TimeStamp, pattern, null, System.Globalization.DateTimeStyles.None, out remoteDate);
 
             // convert to UTC
-            DateTime utcEvent2 = System.TimeZoneInfo.ConvertTimeToUtc(latterDate, localZone);
+            DateTime utcEvent2 = System.TimeZoneInfo.ConvertTimeToUtc(remoteDate, localZone);
             // convert to localtime
-            latterDate = utcEvent2.ToLocalTime();
+            remoteDate = utcEvent2.ToLocalTime();
 
             // Remote wins only when strictly newer; equal timestamps keep the saved copy and skip
             // rewriting the file.
-            if (DateTime.Compare(olderDate, latterDate) < 0)
+            if (DateTime.Compare(localDate, remoteDate) < 0)
             {
 
                 foreach (ResearchDataModel data in remote.ResearchData)

@@ -10,14 +10,14 @@ namespace ResearchMobile.Droid.Helpers
     {
         void IImageHelper.ConvertToImage(WebView webView, int gridHeight, string filePath)
         {
-           CaptureAsync(webView, gridHeight, filePath);
+           Capture(webView, gridHeight, filePath);
         }
 
         /// <summary>
-        /// Runs synchronously despite its name. viewFromPCL and gridHeight are ignored. The export
-        /// uses a new renderer instead of the one attached to the view.
+        /// viewFromPCL and gridHeight are ignored. The export uses a new renderer instead of the one
+        /// attached to the view.
         /// </summary>
-        public void CaptureAsync(WebView viewFromPCL, int gridHeight, string filePath)
+        public void Capture(WebView viewFromPCL, int gridHeight, string filePath)
         {
             CustomWebViewRenderer renderer = new CustomWebViewRenderer();
             renderer.ExportWebViewAsImage(filePath);
