@@ -28,7 +28,7 @@ namespace ResearchMobile.Droid
             RegisterActivityLifecycleCallbacks(this);
 			// Notification channels exist only from API 26, so the default channel id and name are
 			// set only there.
-			if ((int)Build.VERSION.SdkInt >= 26)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
 			{
 				FirebasePushNotificationManager.DefaultNotificationChannelId = "DefaultChannel";
 				FirebasePushNotificationManager.DefaultNotificationChannelName = "General";

@@ -13,7 +13,7 @@ namespace ResearchMobile.Droid.Helpers
         {
             // API 25 and lower kill the whole process. Newer versions finish every activity in the
             // task, and the process may keep running.
-            if ((int)Build.VERSION.SdkInt <= 25)
+            if (Build.VERSION.SdkInt <= BuildVersionCodes.NMr1)
             {
                 Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
                 return;
