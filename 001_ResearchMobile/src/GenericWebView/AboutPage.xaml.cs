@@ -19,8 +19,8 @@ namespace ResearchMobile.GenericWebView
     {
 
         /// <summary>
-        /// Shows an external page inside the app; webUri must be an absolute URI on Android or the
-        /// Uri constructor throws.
+        /// Shows an external page inside the app; on Android a webUri that is no absolute URI is
+        /// shown as the page's own text.
         /// </summary>
         public AboutPage(string webUri)
         {

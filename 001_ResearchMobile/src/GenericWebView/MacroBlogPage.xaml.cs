@@ -11,8 +11,8 @@ namespace ResearchMobile.GenericWebView
     public partial class MacroBlogPage : ContentPage
     {
         /// <summary>
-        /// Shows webUri in the embedded browser. A string that is not an absolute URI makes the
-        /// Android branch throw when it builds the Uri.
+        /// Shows webUri in the embedded browser. On Android a string that is not an absolute URI
+        /// is shown as the page's own text.
         /// </summary>
         public MacroBlogPage(string webUri)
         {

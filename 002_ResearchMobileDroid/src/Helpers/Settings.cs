@@ -5,7 +5,7 @@ using ResearchMobile.Interfaces;
 namespace ResearchMobile.Droid.Helpers
 {
     /// <summary>
-    /// Empty class with no members, though its file name differs.
+    /// Empty class with only a parameterless constructor.
     /// </summary>
     public class Settings
     {
